@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework;
 using StardewValley.TerrainFeatures;
 using StardewModdingAPI;
 using EventPatcher = TelteLor.EventPatcher;
+using Mod = TelteLor.Mod;
 using HarmonyLib;
 using StardewValley.Locations;
 using StardewValley;
@@ -21,7 +22,7 @@ using StardewValley;
 public class Processing
 {
     private Func<ModSave> saveData;
-    private ModConfig _config;
+    private ModConfig _config => Mod.instance.config;
 
     /// <summary>
     /// Shared hoe that does the extra digs, so the player's own tool state is left alone. Its level
@@ -61,7 +62,7 @@ public class Processing
 
     /// <summary>
     /// Filled by a move that swung the hoe and emptied when the swing's use-tool hook runs, so a
-    /// move's tiles go to the very next swing.
+    /// move's tiles go to the very next swing. A map change drops them, as they are tiles of the old map.
     /// </summary>
     private List<Vector2> _actionTiles = new();
 
@@ -87,9 +88,8 @@ public class Processing
     public Processing(Func<ModSave> getData, ModConfig config)
     {
         saveData = getData;
-        _config = config;
 
-        _toggleTiles = new("Hoe", IsTileCanMark, () => config.markDirt, () => _config.switchToolKeepMark);
+        _toggleTiles = new("Hoe", IsTileCanMark, () => _config.markDirt, () => _config.switchToolKeepMark);
         _toggleTiles.SetColor(new Color(0.15f, 0.8f, 0.2f, 0.9f));
     }
 
@@ -605,6 +605,7 @@ public class Processing
         {
             _currentLocation = Game1.player.currentLocation;
             _currentMapDigged.Clear();
+            _actionTiles.Clear();
         }
 
         if (!Game1.player.CanMove)

@@ -82,7 +82,8 @@ sealed class Mod : StardewModdingAPI.Mod
 
         if (debugInfoKey.JustPressed())
         {
-
+            Debug.GetObjectInfo();
+            Debug.GetClumpInfo();
         }
     }
 
@@ -102,9 +103,9 @@ sealed class Mod : StardewModdingAPI.Mod
         }
         else
         {
-            // Builds an empty save only when none is held yet, so a fresh save starts with every
-            // key at 0.
-            GetSave();
+            // A save without a file starts empty, with every key at 0, and keeps nothing of the
+            // save loaded before it.
+            saveData = new ModSave();
 
         }
 
