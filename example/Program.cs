@@ -71,7 +71,7 @@ void Run(string[] w)
         case "mine": host.Warp(new MineShaft(N(1), N(2), N(3))); break;
         case "hoe": player.Items[N(1)] = new Hoe { UpgradeLevel = N(2) }; break;
         case "empty": player.Items[N(1)] = null; break;
-        case "select": player.CurrentToolIndex = N(1); break;
+        case "select": player.CurrentToolIndex = N(1) is var slot and >= 0 and < 12 ? slot : throw new ArgumentException("no slot " + w[1]); break;
         case "stamina": player.Stamina = N(1); break;
         case "walk": host.Walk(Array.IndexOf(directions, w[1]) is var d and >= 0 ? d : throw new ArgumentException("no direction " + w[1]), N(2)); break;
         case "wait": host.Tick(N(1)); break;
