@@ -74,10 +74,12 @@ namespace StardewStandIn
             SaveLoaded?.Invoke(null, new());
         }
 
+        /// <summary>The game warps within an update, so that update's UpdateTicked comes before the next move.</summary>
         public void Warp(GameLocation location)
         {
             Game1.player.currentLocation = location;
             Game1.player.Position = new Vector2(location.width / 2, location.height / 2) * 64;
+            UpdateTicked?.Invoke(null, new());
         }
 
         /// <summary>Each tick (about 16 ms) runs the due delayed actions, moves a walking player and raises UpdateTicked.</summary>
