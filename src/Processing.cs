@@ -61,8 +61,8 @@ public class Processing
     }
 
     /// <summary>
-    /// Filled by a move that swung the hoe and emptied when the swing's use-tool hook runs, so a
-    /// move's tiles go to the very next swing. A map change drops them, as they are tiles of the old map.
+    /// Filled by a move just before it swings the hoe and emptied when the swing's use-tool hook
+    /// runs, so a move's tiles go to its own swing. A map change drops them, as they are tiles of the old map.
     /// </summary>
     private List<Vector2> _actionTiles = new();
 
@@ -181,16 +181,16 @@ public class Processing
 
                     farmer.FacingDirection = farmer.getGeneralDirectionTowards(tile, 0, false, true);
                     farmer.lastClick = tile;
+                    // Queued before the swing, so the OnUseTool run during that swing digs this
+                    // move's tiles.
+                    _actionTiles.AddRange(tiles);
+
                     // Zero tool power gives a single-tile swing. Begin and End together run the
                     // whole use at once, and that use triggers OnUseTool, which digs the queued
                     // tiles.
                     farmer.toolPower.Value = 0;
                     farmer.BeginUsingTool();
                     farmer.EndUsingTool();
-
-                    // Queued after the swing has started, so the OnUseTool run during that swing
-                    // can only see tiles queued by an earlier move.
-                    _actionTiles.AddRange(tiles);
                 }
             }
         }

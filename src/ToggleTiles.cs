@@ -119,17 +119,18 @@ public class ToggleTiles<T> where T : Tool
         if (e.Button == SButton.MouseRight)
         {
             _isRightButtonHolding = false;
-            _performToggleTile = Vector2.Zero;
 
             // A click and release on the one tile that was the sole mark removes that mark, which
-            // gives a single-click unmark.
-            if (_toggleTiles.Count == 1 && _prevToggleTiles.Count == 1)
+            // gives a single-click unmark. A click that did not rebuild the selection leaves it.
+            if (_performToggleTile != Vector2.Zero && _toggleTiles.Count == 1 && _prevToggleTiles.Count == 1)
             {
                 if (_toggleTiles[0] == _prevToggleTiles[0])
                 {
                     Clear();
                 }
             }
+
+            _performToggleTile = Vector2.Zero;
         }
     }
 

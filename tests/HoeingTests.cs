@@ -28,12 +28,11 @@ public class HoeingTests
     }
 
     /// <summary>
-    /// Spots above and below the player, who then walks right, and one two tiles right and down that
-    /// never comes next to the player: only the second swing's extra digs can reach it.
+    /// A spot below the player, who then walks right, and one two tiles right and down that never
+    /// comes next to the player: only the extra digs of the swing at the first spot can reach it.
     /// </summary>
-    static Vector2 SpotsAroundAndOneFar()
+    static Vector2 SpotBelowAndOneFar()
     {
-        Spot(P(0, -1));
         Spot(P(0, 1));
         Vector2 far = P(2, 2);
         Spot(far);
@@ -52,7 +51,7 @@ public class HoeingTests
         Config("range", 3);
         Config("useCustomEfficiency", customEfficiency > 0);
         Config("efficiency", customEfficiency);
-        Vector2 far = SpotsAroundAndOneFar();
+        Vector2 far = SpotBelowAndOneFar();
 
         WalkRight(2);
 
@@ -163,13 +162,14 @@ public class HoeingTests
     [Fact]
     public void ExtraDigsStopBelowTheStaminaReserve()
     {
-        // The first swing leaves 28.5 (above 10%), the second 26.5 (below): its extra digs do not run.
+        // The swing leaves 26.5 of 270, below the 10% reserve: its extra digs do not run.
         NewSave(3);
-        Game1.player.Stamina = 30.5f;
-        Vector2 far = SpotsAroundAndOneFar();
+        Game1.player.Stamina = 28.5f;
+        Vector2 far = SpotBelowAndOneFar();
 
         WalkRight(2);
 
+        Assert.Equal(26.5f, Game1.player.Stamina);
         Assert.True(IsSpot(far));
     }
 
