@@ -62,7 +62,7 @@ public class Processing
 
     /// <summary>
     /// Filled by a move just before it swings the hoe and emptied when the swing's use-tool hook
-    /// runs, so a move's tiles go to its own swing. A map change drops them, as they are tiles of the old map.
+    /// runs, so a move's tiles go to its own swing.
     /// </summary>
     private List<Vector2> _actionTiles = new();
 
@@ -605,7 +605,6 @@ public class Processing
         {
             _currentLocation = Game1.player.currentLocation;
             _currentMapDigged.Clear();
-            _actionTiles.Clear();
         }
 
         if (!Game1.player.CanMove)
