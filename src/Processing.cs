@@ -177,10 +177,10 @@ public class Processing
                     // Tiles are converted to pixels because the facing direction and lastClick
                     // work in world pixels (64 per tile). Only an adjacent tile is aimed at, so
                     // the vanilla swing lands next to the player.
-                    Vector2 tile = near.GetRandomOne() * 64;
+                    Vector2 position = near.GetRandomOne() * 64;
 
-                    farmer.FacingDirection = farmer.getGeneralDirectionTowards(tile, 0, false, true);
-                    farmer.lastClick = tile;
+                    farmer.FacingDirection = farmer.getGeneralDirectionTowards(position, 0, false, true);
+                    farmer.lastClick = position;
                     // Queued before the swing, so the OnUseTool run during that swing digs this
                     // move's tiles.
                     _actionTiles.AddRange(tiles);

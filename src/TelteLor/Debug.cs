@@ -39,13 +39,13 @@ namespace TelteLor
             {
                 return null;
             }
-            Vector2 value = StardewUtility.GetFarmerToolLocation(Game1.player);
-            SpriteRenderer.DrawTile(value, 1f, 1f, 0);
-            if (location.Objects.ContainsKey(value))
+            Vector2 tile = StardewUtility.GetFarmerToolLocation(Game1.player);
+            SpriteRenderer.DrawTile(tile, 1f, 1f, 0);
+            if (location.Objects.ContainsKey(tile))
             {
-                Debug.LogWarring(location.Objects[value].Name);
-                Debug.LogWarring(location.Objects[value].GetType());
-                return location.Objects[value];
+                Debug.LogWarring(location.Objects[tile].Name);
+                Debug.LogWarring(location.Objects[tile].GetType());
+                return location.Objects[tile];
             }
 
             return null;
