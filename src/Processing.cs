@@ -326,7 +326,6 @@ public class Processing
     /// </summary>
     private bool TryGetTiles(int range, out List<Vector2> tiles, out List<Vector2> near)
     {
-        Hoe hoe = Game1.player.CurrentTool as Hoe;
         GameLocation location = Game1.player.currentLocation;
         List<Vector2> tilesForRange = new List<Vector2>();
 
@@ -406,9 +405,7 @@ public class Processing
                 {
                     return false;
                 }
-                var crop = dirt.crop;
-                var value = crop.whichForageCrop.Value == "2";
-                return value;
+                return dirt.crop.whichForageCrop.Value == "2";
             }
         }
 

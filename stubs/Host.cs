@@ -134,12 +134,11 @@ namespace StardewStandIn
         }
     }
 
-    sealed class ManifestFile : IManifest, IModInfo
+    sealed class ManifestFile : IManifest
     {
         public string Name { get; set; }
         public string UniqueID { get; set; }
         public string EntryDll { get; set; }
-        public IManifest Manifest => this;
     }
 
     sealed class Monitor : IMonitor
@@ -204,8 +203,6 @@ namespace StardewStandIn
         }
 
         public bool IsLoaded(string uniqueID) => host.Apis.ContainsKey(uniqueID);
-
-        IModInfo IModRegistry.Get(string uniqueID) => IsLoaded(uniqueID) ? new ManifestFile { UniqueID = uniqueID } : null;
 
         /// <summary>Hands the installed mod's API out as the caller's own interface type.</summary>
         public TInterface GetApi<TInterface>(string uniqueID) where TInterface : class

@@ -49,13 +49,7 @@ namespace StardewModdingAPI
     public interface IModRegistry
     {
         bool IsLoaded(string uniqueID);
-        IModInfo Get(string uniqueID);
         TInterface GetApi<TInterface>(string uniqueID) where TInterface : class;
-    }
-
-    public interface IModInfo
-    {
-        IManifest Manifest { get; }
     }
 
     public interface IManifest

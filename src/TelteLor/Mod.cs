@@ -66,7 +66,6 @@ sealed class Mod : StardewModdingAPI.Mod
             // read at startup.
             if (Helper.ModRegistry.IsLoaded(GMCMUniqueId))
             {
-                var info = Helper.ModRegistry.Get(GMCMUniqueId);
                 var api = Helper.ModRegistry.GetApi<IGenericModConfigMenuApi>(GMCMUniqueId);
                 GMCMHandle.Handle(api, this);
             }
