@@ -177,7 +177,7 @@ public class Processing
                     // Tiles are converted to pixels because the facing direction and lastClick
                     // work in world pixels (64 per tile). Only an adjacent tile is aimed at, so
                     // the vanilla swing lands next to the player.
-                    Vector2 position = near.GetRandomOne() * 64;
+                    Vector2 position = near.GetRandomOne() * Game1.tileSize;
 
                     farmer.FacingDirection = farmer.getGeneralDirectionTowards(position, 0, false, true);
                     farmer.lastClick = position;
@@ -359,7 +359,7 @@ public class Processing
             if (IsArtifactSpotOrSeedSpot(tile, location) || IsDirtInMine(tile, location) || IsGinger(tile, location) || _toggleTiles.Contains(tile))
             {
                 tiles.Add(tile);
-                if (Utility.withinRadiusOfPlayer((int)tile.X * 64, (int)tile.Y * 64, 1, Game1.player))
+                if (Utility.withinRadiusOfPlayer((int)tile.X * Game1.tileSize, (int)tile.Y * Game1.tileSize, 1, Game1.player))
                 {
                     near.Add(tile);
                 }
@@ -564,7 +564,7 @@ public class Processing
             // change still acts on this map.
             DelayedAction.functionAfterDelay(() =>
             {
-                _fakeHoe.DoFunction(location, (int)tile.X * 64, (int)tile.Y * 64, 1, Game1.player);
+                _fakeHoe.DoFunction(location, (int)tile.X * Game1.tileSize, (int)tile.Y * Game1.tileSize, 1, Game1.player);
             }, tilesCopy.Count * 10);
 
             count++;

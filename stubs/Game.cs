@@ -37,6 +37,7 @@ namespace StardewValley
 {
     public class Game1
     {
+        public const int tileSize = 64;
         public static Farmer player = new();
         public static IClickableMenu activeClickableMenu;
         public static xTile.Dimensions.Rectangle viewport = new(0, 0, 1280, 720);

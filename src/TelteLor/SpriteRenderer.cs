@@ -72,8 +72,8 @@ internal static class SpriteRenderer
 
     private static void Draw(SpriteBatch spriteBatch, Vector2 tile, Color color, int inset)
     {
-        int x = (int)tile.X * 64 - Game1.viewport.X + inset;
-        int y = (int)tile.Y * 64 - Game1.viewport.Y + inset;
-        spriteBatch.Draw(Game1.staminaRect, new Rectangle(x, y, 64 - 2 * inset, 64 - 2 * inset), color);
+        int x = (int)tile.X * Game1.tileSize - Game1.viewport.X + inset;
+        int y = (int)tile.Y * Game1.tileSize - Game1.viewport.Y + inset;
+        spriteBatch.Draw(Game1.staminaRect, new Rectangle(x, y, Game1.tileSize - 2 * inset, Game1.tileSize - 2 * inset), color);
     }
 }

@@ -11,7 +11,7 @@ internal static class StardewUtility
     public static Vector2 GetFarmerToolLocation(Farmer farmer)
     {
         Vector2 location = farmer.GetToolLocation();
-        return new Vector2((int)(location.X / 64), (int)(location.Y / 64));
+        return new Vector2((int)(location.X / Game1.tileSize), (int)(location.Y / Game1.tileSize));
     }
 
     public static Vector2 GetMouseTile()
